@@ -251,11 +251,12 @@ namespace AuditorNET
                     }
                     BeginListen();
                 }
-
+                allDone.Set();
             }
             catch (Exception ex)
             {
                 logger.LogMessage($"ERROR! AcceptCallback: {ex}", Logger.msgPriority.High, EventLogEntryType.Error);
+                allDone.Set();
             }
         }
 
@@ -288,12 +289,13 @@ namespace AuditorNET
                         logger.LogMessage("Socket Shutdown: PrepReceive", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(2000);
                     }
-                    BeginListen();
                 }
+                allDone.Set();
             }
             catch (Exception ex)
             {
                 logger.LogMessage($"ERROR! PrepReceive: {ex}", Logger.msgPriority.High, EventLogEntryType.Error);
+                allDone.Set();
             }
         }
         private async void ReceiveCallback(IAsyncResult async)
@@ -313,22 +315,23 @@ namespace AuditorNET
                 if (bytesRead > 0)
                 {
                     commBuffer += Encoding.ASCII.GetString(state.buffer, 0, bytesRead);
-                    if (bytesRead == state.BufferSize)
+                    if (commBuffer.IndexOf(recordDelimiter) == -1)
                     {
-                        // Message is longer than the buffer so keep reading
+                        // Message is not complete until its record delimiter arrives, so keep reading
                         logger.LogMessage($"Looping to retrieve more of the message...", Logger.msgPriority.Low, EventLogEntryType.Information);
                         listener.BeginReceive(state.buffer, 0, state.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
                         return;
                     }
                 }
 
-                // Process message once complete
+                // Process message once complete, or once the client has closed the connection
                 if (commBuffer.Length > 0)
                 {
                     logger.LogMessage($"Received message: {commBuffer}", Logger.msgPriority.Low, EventLogEntryType.Information);
                     await HandleData(commBuffer);
                 }
 
+                listener.Close();
                 allDone.Set();
             }
             catch (SocketException ex)
@@ -350,12 +353,15 @@ namespace AuditorNET
                         logger.LogMessage("Socket Shutdown: Receive Callback", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(2000);
                     }
-                    BeginListen();
                 }
+                commBuffer = "";
+                allDone.Set();
             }
             catch (Exception ex)
             {
                 logger.LogMessage($"ERROR! ReceiveCallback: {ex}", Logger.msgPriority.High, EventLogEntryType.Error);
+                commBuffer = "";
+                allDone.Set();
             }
 
         }
