@@ -81,12 +81,14 @@ namespace AuditorNET
 				{
 					EventLog.CreateEventSource("AuditorNet", "AuditorNet");
 				}
-				EventLog eventLog = new EventLog();
-				eventLog.Source = "AuditorNet";
-				// This is applied on every write, so the log overwrites old entries rather than
-				// filling up.
-				eventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
-				eventLog.WriteEntry(sMsg, oType);
+				using (EventLog eventLog = new EventLog())
+				{
+					eventLog.Source = "AuditorNet";
+					// This is applied on every write, so the log overwrites old entries rather than
+					// filling up.
+					eventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
+					eventLog.WriteEntry(sMsg, oType);
+				}
 			}
 			catch (Exception projectError)
 			{
