@@ -95,8 +95,8 @@ namespace AuditorNET.Common
                 string jsonStr = File.ReadAllText(AuditorSettingsPath);
                 try
                 {
-                    // Malformed JSON keeps the defaults built above.
-                    auditorSettings = JsonConvert.DeserializeObject<AuditorSettings>(jsonStr)!;
+                    // Malformed, empty or null JSON keeps the defaults built above.
+                    auditorSettings = JsonConvert.DeserializeObject<AuditorSettings>(jsonStr) ?? auditorSettings;
                 }
                 catch (Exception)
                 {
