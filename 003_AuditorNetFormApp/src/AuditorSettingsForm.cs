@@ -89,7 +89,15 @@ namespace AuditorNetFormApp
             // its current value, so the settings stay hidden.
             if (!string.IsNullOrEmpty(auditorSettings.PharmacyLocationKey))
             {
-                CredentialsValidated = await ValidateAuditorCredentials(auditorSettings.StoreID, auditorSettings);
+                try
+                {
+                    CredentialsValidated = await ValidateAuditorCredentials(auditorSettings.StoreID, auditorSettings);
+                }
+                catch (Exception)
+                {
+                    // An unreachable service fails the check, so the message below is shown.
+                    CredentialsValidated = false;
+                }
                 if (!CredentialsValidated)
                 {
                     MessageBox.Show(string.Format("Unable to validate store's credentials to use PharmAPI.  Please check Pharmacy Location Key {0} is valid for store ID {1}", auditorSettings.PharmacyLocationKey, auditorSettings.StoreID));
@@ -150,8 +158,8 @@ namespace AuditorNetFormApp
                 //new model for new store
                 AuditorSettings = new AuditorSettings();
                 AuditorSettings.StoreID = txtStoreID.Text.parseInt();
-                AuditorSettings.DeviceID = txtDeviceID.Text.parseInt();
             }
+            AuditorSettings.DeviceID = txtDeviceID.Text.parseInt();
             AuditorSettings.AddCheckDigit = cb_AddCheckDigit.Checked;
             AuditorSettings.PharmacyLocationKey = txtPharmacyLocationKey.Text;
             await ValidateAuditorCredentials(AuditorSettings);
@@ -174,7 +182,7 @@ namespace AuditorNetFormApp
             // duplicate service name.
             if (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "Auditor") != null)
             {
-                ExecuteAsAdmin("installutil /u AuditorNET.exe");
+                ExecuteAsAdmin("installutil /u AuditorNET.exe", waitForExit: true);
             }
             ExecuteAsAdmin("installutil AuditorNET.exe");
         }
@@ -184,8 +192,8 @@ namespace AuditorNetFormApp
             MessageBox.Show("Restarting Auditor Service...");
             if (ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "Auditor") != null)
             {
-                // cmd runs sc start only when sc stop exits successfully.
-                ExecuteAsAdmin("sc stop Auditor && sc start Auditor");
+                // net stop returns once the service has stopped; cmd runs net start only when it succeeds.
+                ExecuteAsAdmin("net stop Auditor && net start Auditor");
             }
         }
 
@@ -217,22 +225,28 @@ namespace AuditorNetFormApp
         }
 
         /// <summary>
-        /// The "runas" verb asks Windows for elevation through the shell. Start does not wait for
-        /// the process, so the caller never sees the command's result or exit code.
+        /// The "runas" verb asks Windows for elevation through the shell. The process is waited for
+        /// only with waitForExit, and the caller never sees the command's result or exit code.
         /// </summary>
-        public void ExecuteAsAdmin(string command, ProcessWindowStyle windowStyle=ProcessWindowStyle.Hidden)
+        public void ExecuteAsAdmin(string command, ProcessWindowStyle windowStyle=ProcessWindowStyle.Hidden, bool waitForExit=false)
         {
-            Process proc = new Process();
-            ProcessStartInfo procInfo = new ProcessStartInfo()
+            using (Process proc = new Process())
             {
-                FileName = "cmd.exe", // Specify exe name.
-                Arguments = "/C " + command, // Specify exe arguments.
-                Verb = "runas",
-                WindowStyle = windowStyle
-                
-            };
-            proc.StartInfo = procInfo;
-            proc.Start();   
+                ProcessStartInfo procInfo = new ProcessStartInfo()
+                {
+                    FileName = "cmd.exe", // Specify exe name.
+                    Arguments = "/C " + command, // Specify exe arguments.
+                    Verb = "runas",
+                    WindowStyle = windowStyle
+                    
+                };
+                proc.StartInfo = procInfo;
+                proc.Start();
+                if (waitForExit)
+                {
+                    proc.WaitForExit();
+                }
+            }
         }
 
         /// <summary>
