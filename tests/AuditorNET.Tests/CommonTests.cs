@@ -76,10 +76,13 @@ namespace AuditorNET.Tests
             Assert.True(loaded.AddCheckDigit);
         }
 
-        [Fact]
-        public void MalformedFile_GivesDefaults()
+        [Theory]
+        [InlineData("{not json")]
+        [InlineData("")]
+        [InlineData("null")]
+        public void MalformedOrEmptyFile_GivesDefaults(string text)
         {
-            File.WriteAllText(AuditorHelper.AuditorSettingsPath, "{not json");
+            File.WriteAllText(AuditorHelper.AuditorSettingsPath, text);
 
             AuditorSettings loaded = AuditorHelper.GetAuditorSettings();
 

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using AuditorNET.Common;
 using AuditorNET.Common.Models;
 using AuditorNetFormApp;
@@ -89,12 +90,18 @@ namespace AuditorNET.Tests
 
         public void SendFrame(string frame)
         {
-            using (var client = new TcpClient())
+            using (var client = Connect())
             {
-                client.Connect(Address, Settings.AuditorPort);
                 byte[] bytes = Encoding.ASCII.GetBytes(frame);
                 client.GetStream().Write(bytes, 0, bytes.Length);
             }
+        }
+
+        public TcpClient Connect()
+        {
+            var client = new TcpClient { NoDelay = true, ReceiveTimeout = 60000 };
+            client.Connect(Address, Settings.AuditorPort);
+            return client;
         }
 
         public string NextServerLine()
@@ -164,6 +171,65 @@ namespace AuditorNET.Tests
             service.SendFrame(Frame("SENDCUST", SendCustTests.CustFields((0, "AFTER"))));
 
             Assert.Equal("AFTER", (string)NextRequest("Patient")["CustomerCode"]);
+        }
+
+        [Fact]
+        public void FrameInTwoSegments_IsForwardedWhole_ThenTheConnectionIsClosed()
+        {
+            byte[] frame = Encoding.ASCII.GetBytes(Frame("SENDCUST", SendCustTests.CustFields((0, "SPLIT"))));
+            using (var client = service.Connect())
+            {
+                client.GetStream().Write(frame, 0, 20);
+                Thread.Sleep(500);
+                client.GetStream().Write(frame, 20, frame.Length - 20);
+
+                Assert.Equal("SPLIT", (string)NextRequest("Patient")["CustomerCode"]);
+                Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
+            }
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("\x01\x02SENDCUST|PART")]
+        public void ConnectionResetByTheClient_NextMessageStillHandled(string sent)
+        {
+            using (var client = service.Connect())
+            {
+                client.Client.Send(Encoding.ASCII.GetBytes(sent));
+                Thread.Sleep(200);
+                client.LingerState = new LingerOption(true, 0);
+                client.Client.Close();
+            }
+            service.SendFrame(Frame("SENDCUST", SendCustTests.CustFields((0, "AFTER-RESET"))));
+
+            Assert.Equal("AFTER-RESET", (string)NextRequest("Patient")["CustomerCode"]);
+        }
+
+        private class ShownSettingsForm : AuditorSettingsForm
+        {
+            public AuditorSettings Settings => AuditorSettings;
+        }
+
+        [Fact]
+        public void Form_ValidatesTheEditedDeviceID()
+        {
+            AuditorHelper.SaveAuditorSettings(new AuditorSettings { StoreID = ServiceFixture.StoreID, DeviceID = 9, PharmAPIServiceURL = service.Settings.PharmAPIServiceURL });
+            using (var form = new ShownSettingsForm())
+            {
+                form.Show();
+                form.Controls.Find("txtDeviceID", true)[0].Text = "10";
+                form.Controls.Find("txtPharmacyLocationKey", true)[0].Text = ServiceFixture.LocationKey;
+                ((Button)form.Controls.Find("button_Validate", true)[0]).PerformClick();
+                var watch = Stopwatch.StartNew();
+                while (!form.CredentialsValidated && watch.Elapsed < TimeSpan.FromSeconds(60))
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+
+                Assert.True(form.CredentialsValidated);
+                Assert.Equal(10, form.Settings.DeviceID);
+            }
         }
 
         [Fact]
