@@ -204,8 +204,7 @@ namespace AuditorNET
                             listener.Shutdown(SocketShutdown.Both);
                             listener.Disconnect(true);
                         }
-                        LingerOption a = new LingerOption(true, 0);
-                        listener.LingerState = a;
+                        listener.LingerState = new LingerOption(true, 0);
                         listener.Close();
                         logger.LogMessage("Socket Shutdown: BeginListen", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(10000);
@@ -220,15 +219,15 @@ namespace AuditorNET
 
         }
 
-        private void AcceptCallback(IAsyncResult async)
+        private void AcceptCallback(IAsyncResult ar)
         {
             Socket listener = null;
             try
             {
                 logger.LogMessage($"AcceptCallback", Logger.msgPriority.Low, EventLogEntryType.Information);
 
-                listener = (Socket)async.AsyncState;
-                PrepReceive(listener.EndAccept(async));
+                listener = (Socket)ar.AsyncState;
+                PrepReceive(listener.EndAccept(ar));
             }
             catch (SocketException ex)
             {
@@ -243,8 +242,7 @@ namespace AuditorNET
                             listener.Shutdown(SocketShutdown.Both);
                             listener.Disconnect(true);
                         }
-                        LingerOption a = new LingerOption(true, 0);
-                        listener.LingerState = a;
+                        listener.LingerState = new LingerOption(true, 0);
                         listener.Close();
                         logger.LogMessage("Socket Shutdown: Accept Callback", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(2000);
@@ -283,8 +281,7 @@ namespace AuditorNET
                             client.Shutdown(SocketShutdown.Both);
                             client.Disconnect(true);
                         }
-                        LingerOption a = new LingerOption(true, 0);
-                        client.LingerState = a;
+                        client.LingerState = new LingerOption(true, 0);
                         client.Close();
                         logger.LogMessage("Socket Shutdown: PrepReceive", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(2000);
@@ -298,17 +295,17 @@ namespace AuditorNET
                 allDone.Set();
             }
         }
-        private async void ReceiveCallback(IAsyncResult async)
+        private async void ReceiveCallback(IAsyncResult ar)
         {
 
-            Socket listener = null;
+            Socket client = null;
             try
             {
-                SocketStateObject state = (SocketStateObject)async.AsyncState;
-                listener = state.workSocket;
+                SocketStateObject state = (SocketStateObject)ar.AsyncState;
+                client = state.workSocket;
 
                 // Read data from the client socket.
-                int bytesRead = listener.EndReceive(async);
+                int bytesRead = client.EndReceive(ar);
 
                 logger.LogMessage($"Bytes Read: {bytesRead.ToString()}\r\n\r\nBuffer Size: {state.BufferSize.ToString()}\r\n\r\nBytes: {Encoding.ASCII.GetString(state.buffer, 0, bytesRead)}", Logger.msgPriority.Low, EventLogEntryType.Information);
 
@@ -319,7 +316,7 @@ namespace AuditorNET
                     {
                         // Message is not complete until its record delimiter arrives, so keep reading
                         logger.LogMessage($"Looping to retrieve more of the message...", Logger.msgPriority.Low, EventLogEntryType.Information);
-                        listener.BeginReceive(state.buffer, 0, state.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                        client.BeginReceive(state.buffer, 0, state.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
                         return;
                     }
                 }
@@ -331,7 +328,7 @@ namespace AuditorNET
                     await HandleData(commBuffer);
                 }
 
-                listener.Close();
+                client.Close();
                 allDone.Set();
             }
             catch (SocketException ex)
@@ -340,16 +337,15 @@ namespace AuditorNET
 
                 if (ex.Message.IndexOf("An existing connection was forcibly closed") > -1)
                 {
-                    if (listener != null)
+                    if (client != null)
                     {
-                        if (listener.Connected)
+                        if (client.Connected)
                         {
-                            listener.Shutdown(SocketShutdown.Both);
-                            listener.Disconnect(true);
+                            client.Shutdown(SocketShutdown.Both);
+                            client.Disconnect(true);
                         }
-                        LingerOption a = new LingerOption(true, 0);
-                        listener.LingerState = a;
-                        listener.Close();
+                        client.LingerState = new LingerOption(true, 0);
+                        client.Close();
                         logger.LogMessage("Socket Shutdown: Receive Callback", Logger.msgPriority.Medium, EventLogEntryType.Information);
                         Thread.Sleep(2000);
                     }
@@ -369,10 +365,10 @@ namespace AuditorNET
         {
             try
             {
-                Socket listener = (Socket)ar.AsyncState;
-                logger.LogMessage($"Sent {listener.EndSend(ar)} bytes to server on end point: {listener.RemoteEndPoint}", Logger.msgPriority.Medium, EventLogEntryType.Information);
+                Socket client = (Socket)ar.AsyncState;
+                logger.LogMessage($"Sent {client.EndSend(ar)} bytes to server on end point: {client.RemoteEndPoint}", Logger.msgPriority.Medium, EventLogEntryType.Information);
 
-                listener.Close();
+                client.Close();
             }
             catch (Exception ex)
             {
