@@ -539,44 +539,44 @@ namespace AuditorNET
 
                     switch (GetCommandName(commBuffer).ToUpper())
                     {
-                        case "SENDRX":
+                        case AuditorCommands.SENDRX:
 
-                            string rxMessage = GetCommandMessageFromBuffer("SENDRX");
+                            string rxMessage = GetCommandMessageFromBuffer(AuditorCommands.SENDRX);
                             await HandleSendRx_Async(rxMessage);
 
                             break;
 
-                        case "DELETERX":
+                        case AuditorCommands.DELETERX:
 
-                            string delRxMessage = GetCommandMessageFromBuffer("DELETERX");
+                            string delRxMessage = GetCommandMessageFromBuffer(AuditorCommands.DELETERX);
                             await HandleDeleteRx_Async(delRxMessage);
 
                             break;
 
-                        case "UPDATEAR":
+                        case AuditorCommands.UPDATEAR:
 
-                            string updARMessage = GetCommandMessageFromBuffer("UPDATEAR");
+                            string updARMessage = GetCommandMessageFromBuffer(AuditorCommands.UPDATEAR);
                             await HandleUpdateAR_Async(updARMessage);
 
                             break;
 
-                        case "SENDCHARGE":
+                        case AuditorCommands.SENDCHARGE:
 
-                            string chargeMessage = GetCommandMessageFromBuffer("SENDCHARGE");
+                            string chargeMessage = GetCommandMessageFromBuffer(AuditorCommands.SENDCHARGE);
                             await HandleSendCharge_Async(chargeMessage);
 
                             break;
 
-                        case "SENDCUST":
+                        case AuditorCommands.SENDCUST:
 
-                            string custMessage = GetCommandMessageFromBuffer("SENDCUST");
+                            string custMessage = GetCommandMessageFromBuffer(AuditorCommands.SENDCUST);
                             await HandleSendCust_Async(custMessage);
 
                             break;
 
-                        case "CHANGEACCOUNTNUMBER":
+                        case AuditorCommands.CHANGEACCOUNTNUMBER:
 
-                            string changeAcctNumMessage = GetCommandMessageFromBuffer("CHANGEACCOUNTNUMBER");
+                            string changeAcctNumMessage = GetCommandMessageFromBuffer(AuditorCommands.CHANGEACCOUNTNUMBER);
                             await HandleChangeAccountNumber_Async(changeAcctNumMessage);
 
                             break;

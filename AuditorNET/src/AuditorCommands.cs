@@ -1,7 +1,7 @@
 namespace AuditorNET {
     /// <summary>
-    /// These command names are plain string constants, so feed commands must match them exactly,
-    /// including case.
+    /// The command names of the feed's messages. HandleData upper-cases the name it reads before
+    /// it compares, so a feed command matches in any case.
     /// </summary>
     public struct AuditorCommands {
         public const string CHANGEACCOUNTNUMBER = "CHANGEACCOUNTNUMBER";
