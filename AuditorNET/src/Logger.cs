@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Microsoft.VisualBasic.CompilerServices;
 
 namespace AuditorNET
 {
@@ -90,10 +89,8 @@ namespace AuditorNET
 					eventLog.WriteEntry(sMsg, oType);
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError);
-				ProjectData.ClearProjectError();
 			}
 		}
 	}

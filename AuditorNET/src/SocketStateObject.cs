@@ -19,9 +19,8 @@ namespace AuditorNET
 		{
 			workSocket = null;
 			_buffersize = 12288;
-			// The buffer is one byte larger than BufferSize, 12289 bytes by default. checked makes
-			// an overflowing size throw instead of wrapping.
-			buffer = new byte[checked(BufferSize + 1)];
+			// The buffer is one byte larger than BufferSize, 12289 bytes by default.
+			buffer = new byte[BufferSize + 1];
 			sb = new StringBuilder();
 		}
 	}
