@@ -21,7 +21,7 @@ namespace AuditorNET.Common
         public static IPAddress? GetLocalIpV4Address()
         {
             var localIPs = Dns.GetHostEntry(Dns.GetHostName());
-            for (int index = 0; index <= localIPs.AddressList.Length - 1; index = checked(index + 1))
+            for (int index = 0; index < localIPs.AddressList.Length; index++)
             {
                 IPAddress iPAddress;
                 try
@@ -34,9 +34,9 @@ namespace AuditorNET.Common
 
                     return iPAddress;
                 }
-                catch (Exception value)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(value);
+                    Console.WriteLine(ex);
                     continue;
                 }
             }
@@ -65,7 +65,7 @@ namespace AuditorNET.Common
                 posTotal = checked(posTotal + barcode.Substring(ptr1, 1)
                                         .parseInt(0));
 
-                ptr1 = checked(ptr1 + 2);
+                ptr1 += 2;
             }
 
             posTotal = checked(posTotal * 3);
@@ -74,7 +74,7 @@ namespace AuditorNET.Common
                 negTotal = checked(negTotal + barcode.Substring(ptr2, 1)
                                         .parseInt(0));
 
-                ptr2 = checked(ptr2 + 2);
+                ptr2 += 2;
             }
 
             var sum = checked(posTotal + negTotal);
@@ -84,7 +84,7 @@ namespace AuditorNET.Common
                 return "0";
             }
 
-            return checked(10 - sum % 10).ToString()!;
+            return (10 - sum % 10).ToString();
         }
 
         public static AuditorSettings GetAuditorSettings()
