@@ -150,8 +150,7 @@ namespace AuditorNET.Commands
         {
             // Flags become 1 or 0. PaymentTypeID is 2 only for a charge account with a credit
             // limit above zero; a limit of 0 gives 0 even for a charge account. The email address
-            // is always empty. The settings must actually be AuditorAuthenticationCredentials,
-            // otherwise the cast throws InvalidCastException.
+            // is always empty.
             return new Patient_Request()
             {
                 AccountBalance = numARBalance,
@@ -170,7 +169,7 @@ namespace AuditorNET.Commands
                 PaymentTypeID = numCreditLimit > 0 && blnChargeAccount ? 2 : 0,
                 PhoneHome = sPhone1,
                 PhoneWork = sPhone2,
-                PMSLocationID = ((AuditorAuthenticationCredentials)auditorSettings).PharmacyLocationKey,
+                PMSLocationID = auditorSettings.PharmacyLocationKey,
                 SafetyCapsIndicator = blnEZCap ? 1 : 0,
                 State = sState,
                 ZipCode = sZip
