@@ -260,9 +260,7 @@ namespace AuditorNetFormApp
                 return false;
             }
             var client = new Client(auditorSettings.PharmAPIServiceURL);
-            bool validated = await client.ValidateCredentials(storeID, auditorSettings.PharmacyLocationKey);            
-
-            return validated;
+            return await client.ValidateCredentials(storeID, auditorSettings.PharmacyLocationKey);
         }
 
         #region Windows Form Designer generated code
