@@ -20,19 +20,19 @@ namespace AuditorNET.Common
         /// </summary>
         public static IPAddress? GetLocalIpV4Address()
         {
-            var localIPs = Dns.GetHostEntry(Dns.GetHostName());
-            for (int index = 0; index < localIPs.AddressList.Length; index++)
+            var hostEntry = Dns.GetHostEntry(Dns.GetHostName());
+            for (int index = 0; index < hostEntry.AddressList.Length; index++)
             {
-                IPAddress iPAddress;
+                IPAddress ipAddress;
                 try
                 {
-                    iPAddress = localIPs.AddressList[index];
-                    if (iPAddress.AddressFamily != AddressFamily.InterNetwork)
+                    ipAddress = hostEntry.AddressList[index];
+                    if (ipAddress.AddressFamily != AddressFamily.InterNetwork)
                     {
                         continue;
                     }
 
-                    return iPAddress;
+                    return ipAddress;
                 }
                 catch (Exception ex)
                 {
